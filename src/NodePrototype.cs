@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class NodePrototype
+{
+    public List<ConnectionPointPrototype> connections = new();
+}
