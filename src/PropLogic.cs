@@ -22,6 +22,7 @@ public static class PropLogic
             prop->setUpgraded(1, false);
             
             prop->data.itemMaker.maxStored = 100;
+            prop->data.itemMaker.nextMakeTick = ulong.MaxValue;
         }
     }
 

@@ -1,0 +1,4 @@
+public struct CollectableData
+{
+    public int givenItem;
+}

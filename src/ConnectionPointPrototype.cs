@@ -1,0 +1,5 @@
+public struct ConnectionPointPrototype
+{
+    public ConnectionPointType connectionType;
+    public FluidPrototypeId staticItemType;
+}

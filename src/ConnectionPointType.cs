@@ -1,0 +1,8 @@
+public enum ConnectionPointType
+{
+    Input,
+    Output,
+    IntermediateConnection,
+    BucketInput,
+    BucketOutput
+}

@@ -1,0 +1,7 @@
+public enum FluidPrototypeId
+{
+    None = 0,
+    Spark,
+    Biomass,
+    Nanites
+}

@@ -1,0 +1,9 @@
+public enum InventoryItemPrototypeId
+{
+    None = 0,
+    Pipe,
+    HackSpike,
+    OverrideModule,
+    PowerCell,
+    DisintegratorCharge
+}

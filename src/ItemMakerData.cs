@@ -1,0 +1,7 @@
+public struct ItemMakerData
+{
+    public int recipeIndex;
+    public int storedCount;
+    public int maxStored;
+    public ulong nextMakeTick;
+}

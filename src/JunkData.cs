@@ -1,0 +1,5 @@
+public struct JunkData
+{
+    public int neededItem;
+    public int givenItem;
+}

@@ -1,0 +1,12 @@
+public enum PropPrototypeId
+{
+    None = 0,
+    SourceMulti,
+    BioVat,
+    NanitePress,
+    PipeMaker,
+    ResearchNodeUnlockPipes,
+    ResearchNodeUnlockPlatforms,
+    ResearchNodeUnlockMachineMoving,
+    ResearchNodeUnlockDisintegratorTool
+}

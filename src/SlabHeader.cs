@@ -1,0 +1,6 @@
+// The first field of every struct kept in Slabs<T>.
+public struct SlabHeader
+{
+    public bool allocated;
+    public int index;
+}
