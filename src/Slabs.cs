@@ -48,7 +48,7 @@ public unsafe class Slabs<T> where T : unmanaged
 
     public T* tryGet(int index)
     {
-        if (index <= 0 || index >= size || !((SlabHeader*)get(index))->allocated)
+        if (index >= size || !((SlabHeader*)get(index))->allocated)
         {
             return null;
         }
