@@ -13,7 +13,7 @@ public static unsafe class TestWorld
 
     public static ConnectionPoint* point(World world, Prop* prop, int index)
     {
-        return world.get(world.get(prop->getNode(0))->getConnectionPoint(index));
+        return point(world, prop->getNode(0), index);
     }
 
     public static Node* node(World world, Prop* prop)
