@@ -447,6 +447,7 @@ public static class NodeLogic
             if (node->slabHeader.allocated && node->isBucket(world))
             {
                 bool wasEmpty = node->bucketAmount == 0;
+                bool wasFull = node->bucketAmount == BUCKET_MAX;
 
                 if (node->bucketFilling)
                 {
@@ -460,7 +461,8 @@ public static class NodeLogic
                 node->bucketAmount = Math.Clamp(node->bucketAmount, 0, BUCKET_MAX);
 
                 bool isEmpty = node->bucketAmount == 0;
-                if (wasEmpty != isEmpty)
+                bool isFull = node->bucketAmount == BUCKET_MAX;
+                if (wasEmpty != isEmpty || wasFull != isFull)
                 {
                     world.data.dirty = true;
                 }

@@ -21,7 +21,7 @@ public static class PropLogic
             prop->setUpgraded(0, false);
             prop->setUpgraded(1, false);
             
-            prop->data.itemMaker.maxStored = 100;
+            prop->data.itemMaker.maxStored = tryGetRecipe(prop)!.maxStored;
             prop->data.itemMaker.nextMakeTick = ulong.MaxValue;
         }
     }
@@ -160,6 +160,7 @@ public static class PropLogic
         tryCollectItems(world, prop);
 
         prop->data.itemMaker.recipeIndex = recipeIndex;
+        prop->data.itemMaker.maxStored = RecipePrototypes.recipes[recipeIndex].maxStored;
 
         if (prop->data.itemMaker.storedCount > 0)
         {

@@ -126,6 +126,8 @@ public unsafe class NodeLogicTests
         }
         Assert.Equal(NodeLogic.BUCKET_MAX, world.get(bucket)->bucketAmount);
         Assert.Equal(FluidPrototypeId.Spark, world.get(bucket)->bucketItem);
+        Assert.False(point(world, bucket, 0)->consuming);
+        Assert.False(point(world, source, 0)->consuming);
 
         NodeLogic.disconnect(world, point(world, source, 0));
         NodeLogic.connect(world, point(world, bucket, 1), point(world, maker, 0));

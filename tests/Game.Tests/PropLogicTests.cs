@@ -24,7 +24,7 @@ public unsafe class PropLogicTests
         Assert.Equal(0, node(world, maker)->indexInOwner);
         Assert.Equal(2, node(world, maker)->connectionPointCount);
         Assert.Equal(FluidPrototypeId.Biomass, point(world, maker, 1)->PointPrototype.staticItemType);
-        Assert.Equal(100, maker->data.itemMaker.maxStored);
+        Assert.Equal(35, maker->data.itemMaker.maxStored);
         Assert.Equal(vat->getHandleToSelf(), node(world, vat)->owner);
         Assert.Equal(4, node(world, vat)->connectionPointCount);
     }
@@ -45,6 +45,11 @@ public unsafe class PropLogicTests
         tick(world, 45);
         Assert.Equal(1, maker->data.itemMaker.storedCount);
         Assert.Equal(1, world.data.inventory.getCount(InventoryItemPrototypeId.Pipe));
+
+        // a PowerCell recipe stores at most one
+        PropLogic.trySetNewRecipeIndex(world, maker, 3);
+        tick(world, 2 * 1800 + 2);
+        Assert.Equal(1, maker->data.itemMaker.storedCount);
 
         // unfed, it schedules nothing
         NodeLogic.disconnect(world, point(world, maker, 1));
