@@ -160,7 +160,7 @@ public static class PropLogic
         tryCollectItems(world, prop);
 
         prop->data.itemMaker.recipeIndex = recipeIndex;
-        prop->data.itemMaker.maxStored = RecipePrototypes.recipes[recipeIndex].maxStored;
+        prop->data.itemMaker.maxStored = tryGetRecipe(prop)!.maxStored;
 
         if (prop->data.itemMaker.storedCount > 0)
         {
