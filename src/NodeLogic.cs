@@ -265,10 +265,9 @@ public static class NodeLogic
                                     }
 
                                     bool anyEmptyOutputInNode = false;
-                                    Node* ownerNode = world.tryGet(cPoint->owner);
-                                    for (int cInd2 = 0; cInd2 < ownerNode->connectionPointCount; cInd2++)
+                                    for (int cInd2 = 0; cInd2 < node->connectionPointCount; cInd2++)
                                     {
-                                        ConnectionPointHandle cHandle2 = ownerNode->getConnectionPoint(cInd2);
+                                        ConnectionPointHandle cHandle2 = node->getConnectionPoint(cInd2);
                                         ConnectionPoint* cPoint2 = world.get(cHandle2);
                                         if (cPoint2->PointPrototype.connectionType == ConnectionPointType.Output && !cPoint2->consuming)
                                         {
@@ -297,10 +296,9 @@ public static class NodeLogic
                                         break;
                                     }
 
-                                    Node* ownerNode2 = world.tryGet(cPoint->owner);
-                                    for (int cInd2 = 0; cInd2 < ownerNode2->connectionPointCount; cInd2++)
+                                    for (int cInd2 = 0; cInd2 < node->connectionPointCount; cInd2++)
                                     {
-                                        ConnectionPointHandle otherCHandle = ownerNode2->getConnectionPoint(cInd2);
+                                        ConnectionPointHandle otherCHandle = node->getConnectionPoint(cInd2);
                                         if (world.get(otherCHandle)->consuming)
                                         {
                                             cPoint->consuming = true;
